@@ -40,7 +40,6 @@ namespace Example
                 {
                     for (int i = 0; i < parameters.Length; i++)
                     {
-                        bool last = parameters.Skip(i + 1).All(p => p.IsOut);
                         if (parameters[i].IsOut)
                             continue;
                         if (IsArray(method, i))
@@ -53,7 +52,7 @@ namespace Example
                             continue;
                         else if (parameters[i].ParameterType == typeof(int))
                             values[i] = int.Parse(words[next++]);
-                        else if (parameters[i].ParameterType == typeof(string) && last)
+                        else if (parameters[i].ParameterType == typeof(string) && parameters.Skip(i + 1).All(p => p.IsOut))
                         {
                             values[i] = string.Join(" ", words.Skip(next));
                             next = words.Length;
