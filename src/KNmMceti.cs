@@ -90,15 +90,14 @@ namespace KNmMcetiBD
             }
             catch (System.ServiceModel.CommunicationException coe)
             {
+                // The server may already have applied the delta, so it is not sent again.
                 InicializaServer();
-                data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return ((data == null) ? DBNull.Value : data);
+                throw new System.Runtime.InteropServices.COMException(coe.GetType().FullName + Message);
             }
             catch (System.TimeoutException toe)
             {
                 InicializaServer();
-                data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return ((data == null) ? DBNull.Value : data);
+                throw new System.Runtime.InteropServices.COMException(toe.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -327,7 +326,7 @@ namespace KNmMcetiBD
         /// Rebuilds the channel and logs in again, using the server values and login data saved by
         /// the last Set_Appserver and ProgramLogin calls. Both must have run at least once, or this
         /// reconnects with null values. A login result of 1 is raised as a COM error carrying the
-        /// server's error text, so the retrying caller never repeats its request on a session that
+        /// login's error text, so the retrying caller never repeats its request on a session that
         /// failed to log in.
         /// </summary>
         void InicializaServer()
@@ -385,14 +384,14 @@ namespace KNmMcetiBD
             {
                 p_data_out = 0;
                 p_txtError = coe.Message;
-                return 0;
+                return 1;
             }
             catch
             (System.TimeoutException toe)
             {
                 p_data_out = 0;
                 p_txtError = toe.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -623,33 +622,17 @@ namespace KNmMcetiBD
             }
             catch (System.ServiceModel.CommunicationException coe)
             {
-                // The input is cast again because pDataIN2 in the try block is out of scope here.
-                // The statement then runs once more on the new session, so a statement that
-                // already ran before the connection dropped may run twice.
+                // The statement may already have run before the connection dropped, so it is
+                // not run again on the new session.
                 InicializaServer();
-                Object[] pDataIN2 = (Object[])pDataIN;
-                Object[] pDataOUT2;
-
-                int result = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
-
-                pDataOUT = pDataOUT2;
-
-                return result;
+                throw new System.Runtime.InteropServices.COMException(coe.GetType().FullName + "  " + Message);
 
             }
             catch (System.TimeoutException toe)
             {
 
                 InicializaServer();
-                
-                Object[] pDataIN2 = (Object[])pDataIN;
-                Object[] pDataOUT2;
-
-                int result = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
-
-                pDataOUT = pDataOUT2;
-
-                return result;
+                throw new System.Runtime.InteropServices.COMException(toe.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

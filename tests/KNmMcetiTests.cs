@@ -247,7 +247,7 @@ namespace KNmMcetiBD.Tests
         }
 
         [Fact]
-        public void AS_GetRecordsAS_ApplyUpdatesAndEjecutarSQLLogInAgainAfterADroppedConnection()
+        public void AS_GetRecordsLogsInAgainAndRepeatsAfterADroppedConnection()
         {
             Login();
             int count;
@@ -257,17 +257,31 @@ namespace KNmMcetiBD.Tests
             object packet = server.AS_GetRecords("Clientes", 1, out count, 0, "SELECT", ref parameters, ref ownerData);
             Assert.Equal("Clientes|SELECT|p", Encoding.UTF8.GetString((byte[])packet));
             Assert.Equal(2, Logins());
+        }
 
+        /// <summary>
+        /// The server may already have applied a delta or run a statement when the connection
+        /// drops, so these calls log in again but report the failure instead of sending it twice.
+        /// </summary>
+        [Fact]
+        public void AS_ApplyUpdatesAndEjecutarSQLLogInAgainButDoNotResendAfterADroppedConnection()
+        {
+            Login();
+            int count;
+            object ownerData = null;
             DropConnection();
-            Assert.Same(DBNull.Value, server.AS_ApplyUpdates("Clientes", "delta", 1, out count, ref ownerData));
-            Assert.Equal(3, Logins());
+            var e = Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Clientes", "delta", 1, out count, ref ownerData));
+            Assert.Equal("System.TimeoutException" + Inactivity, e.Message);
+            Assert.Equal(2, Logins());
 
             DropConnection();
             object dataOut;
             string error;
-            Assert.Equal(0, server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-            Assert.Equal(new object[] { "SELECT 1" }, (object[])dataOut);
-            Assert.Equal(4, Logins());
+            e = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            Assert.Equal("System.TimeoutException  " + Inactivity, e.Message);
+            Assert.Equal(3, Logins());
+            Assert.DoesNotContain("AS_ApplyUpdates", log.ToString());
+            Assert.DoesNotContain("EjecutarSQL", log.ToString());
         }
 
         /// <summary>
