@@ -266,20 +266,14 @@ namespace KNmMcetiBD.Tests
         [Fact]
         public void AS_ApplyUpdatesAndEjecutarSQLLogInAgainButDoNotResendAfterADroppedConnection()
         {
-            Login();
             int count;
             object ownerData = null;
-            DropConnection();
-            var e = Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Clientes", "delta", 1, out count, ref ownerData));
-            Assert.Equal("System.TimeoutException" + Inactivity, e.Message);
-            Assert.Equal(2, Logins());
-
-            DropConnection();
             object dataOut;
             string error;
-            e = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-            Assert.Equal("System.TimeoutException  " + Inactivity, e.Message);
-            Assert.Equal(3, Logins());
+            AssertInactivity("", () => server.AS_ApplyUpdates("Clientes", "delta", 1, out count, ref ownerData));
+            AssertInactivity("  ", () => server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            // Two logins of the test and one after each drop.
+            Assert.Equal(4, Logins());
             Assert.DoesNotContain("AS_ApplyUpdates", log.ToString());
             Assert.DoesNotContain("EjecutarSQL", log.ToString());
         }
