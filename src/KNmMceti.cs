@@ -13,7 +13,7 @@ namespace KNmMcetiBD
     public interface IKNmMceti
     {
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
 
 
@@ -58,8 +58,8 @@ namespace KNmMcetiBD
         Object g_data_in;
         Object g_data_out;
         String g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_host;
+        String g_port;
         #endregion
 
         /// <summary>
@@ -331,7 +331,7 @@ namespace KNmMcetiBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // The new login output overwrites g_data_out and g_Txterror. After a reconnect they
             // hold the latest login, not the one the caller first made.
             int ret = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
@@ -341,16 +341,16 @@ namespace KNmMcetiBD
 
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String host, String port)
         {
          
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
-            // The values are kept in g_valueA and g_valueB before the channel is replaced, so a
+            // The values are kept in g_host and g_port before the channel is replaced, so a
             // later InicializaServer can rebuild an identical channel. The previous channel is not
             // closed here.
-            com = new KactusDiscovery.ServiceWrapper<IDataService>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IDataService>(host, port).Channel;
 
         }
 

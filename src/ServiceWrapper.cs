@@ -5,9 +5,9 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a channel of contract T to the app server at net.tcp://{valueA}:{valueB}/, where
-    /// valueA is the server's host name or address and valueB its TCP port. The binding carries
-    /// the session that the contract requires, without Windows transport security.
+    /// Opens a channel of contract T to the app server at net.tcp://{host}:{port}/, where host
+    /// is the server's host name or address and port its TCP port. The binding carries the
+    /// session that the contract requires, without Windows transport security.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -16,10 +16,10 @@ namespace KactusDiscovery
         T channel;
         #endregion
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/");
+            EndpointAddress address = new EndpointAddress("net.tcp://" + host + ":" + port + "/");
 
             channel = new ChannelFactory<T>(binding, address).CreateChannel();
         }
