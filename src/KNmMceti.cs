@@ -366,10 +366,9 @@ namespace KNmMcetiBD
                 // The input is saved before the cast and the call, so InicializaServer can replay
                 // this exact login later, even if this attempt fails.
                 g_data_in = p_data_in;
-                Object[] pDataIN = (Object[])p_data_in;
                 Object[] pDataOUT;
 
-                int pLResult = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int pLResult = com.ProgramLogin((Object[])p_data_in, out pDataOUT, out p_txtError);
 
                 p_data_out = pDataOUT;
 
@@ -507,11 +506,10 @@ namespace KNmMcetiBD
             {               
                 // The cast is inside the try, so a non-array argument is reported as a
                 // COMException whose text starts with the InvalidCastException type name.
-                Object[] pArrPrograma2 = (Object[])pArrPrograma;
                 Object[] pDataOUT2;
                                 
                 com.BuscarPathProgramaArreglo(
-                 pArrPrograma2, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
+                 (Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
                 pDataOUT = pDataOUT2;
 
             }
@@ -539,11 +537,7 @@ namespace KNmMcetiBD
         {
             try
             {
-                Object[] pDataIN2 = (Object[])pDataIN;
-                                                
-                int result = com.GenerarRMT(pDataIN2);
-          
-                return result;
+                return com.GenerarRMT((Object[])pDataIN);
                 
             }
             catch (System.ServiceModel.FaultException e)
@@ -572,9 +566,7 @@ namespace KNmMcetiBD
         {
             try
             {
-                Object[] pDataIN2 = (Object[])pDataIN;
-
-                com.AsignaEmpresa(pDataIN2);
+                com.AsignaEmpresa((Object[])pDataIN);
                 
 
             }
@@ -605,10 +597,9 @@ namespace KNmMcetiBD
         {
             try
             {
-                Object[] pDataIN2 = (Object[])pDataIN;
                 Object[] pDataOUT2;
 
-                int result = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+                int result = com.EjecutarSQL((Object[])pDataIN, out pDataOUT2, out pStError);
 
                 pDataOUT = pDataOUT2;
 
