@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Midas;
-using System.Security.Principal;
-using System.Net.Security;
 using KNmMcetiBD.ServiceReference;
 
 
@@ -146,14 +144,14 @@ namespace KNmMcetiBD
                 {
                     throw new System.Runtime.InteropServices.COMException(e.Message);
                 }
-                catch (System.ServiceModel.CommunicationException coe)
+                catch (System.ServiceModel.CommunicationException)
                 {
                     InicializaServer();
                     data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
                     Params = "";
                     return data;
                 }
-                catch (System.TimeoutException toe)
+                catch (System.TimeoutException)
                 {
                     InicializaServer();
                     data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
@@ -192,7 +190,7 @@ namespace KNmMcetiBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException coe)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, pData);
@@ -220,7 +218,7 @@ namespace KNmMcetiBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException coe)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -249,7 +247,7 @@ namespace KNmMcetiBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException coe)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -277,7 +275,7 @@ namespace KNmMcetiBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException coe)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
