@@ -71,7 +71,7 @@ namespace KNmMcetiBD.Tests
             return log.ToString().Split(new[] { "ProgramLogin: ana" }, StringSplitOptions.None).Length - 1;
         }
 
-        #region jobs
+        #region one test a call
 
         [Fact]
         public void ProgramLoginAcceptsAUserAndRefusesAnEmptyOne()
